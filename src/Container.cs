@@ -353,14 +353,7 @@ namespace EE {
           }
           break;
         case ParsePhase.LookingForComment:
-          if (Parser.IsQuote(this.data[i])) {
-            // A quote after a finished entity starts a new quoted entry on the same line. The
-            // finished one is stored first with no comment.
-            AddNewEntry(this.data, bounds.Start, bounds.End, -1, -1);
-            bounds.Set(i, -1);
-            newEntity = NewEntity.Entry;  // Decided beforehand.
-            phase = ParsePhase.RecordingQuotedEntry;
-          } else if (Parser.IsCommentStart(this.data[i])) {
+          if (Parser.IsCommentStart(this.data[i])) {
             // Keeps the stored entity bounds and opens the comment just after the comment marker.
             // The entity is added when the line ends.
             bounds.Set(-2, -2, -2, -2, i + 1, -1);
@@ -401,7 +394,8 @@ namespace EE {
 
             bounds.Reset();
             phase = ParsePhase.NewLine;
-          } else if (Parser.IsLegalLHSCharacter(this.data[i])) {
+          } else if (Parser.IsLegalLHSCharacter(this.data[i]) ||
+                     Parser.IsQuote(this.data[i])) {
             switch (newEntity) {
             case NewEntity.Attribute:
               bounds.Set(-2, -2, -2, -2, -1, -1);
@@ -433,10 +427,14 @@ namespace EE {
                                        "comments.", this.data, i);
             }
 
-            // A new left-hand side on the same line starts right after the previous entity is
-            // stored.
+            // A new left-hand side, or a quoted entry, on the same line starts right after the
+            // previous entity is stored by its kind.
             bounds.Set(i, -1);
             phase = ParsePhase.RecordingLHS;
+            if (Parser.IsQuote(this.data[i])) {
+              newEntity = NewEntity.Entry;  // Decided beforehand.
+              phase = ParsePhase.RecordingQuotedEntry;
+            }
           } else if (Parser.IsAssignmentOperator(this.data[i])) {
             throw new ParseException(this.File.ToString(), "Assignment " +
                                      "operator found after an entity.",

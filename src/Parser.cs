@@ -133,7 +133,7 @@ namespace EE
         internal static string GetCoords(char[] data, int pos)
         {
             int line = 0;
-            int lastend = 0;
+            int lastend = -1;
             // Only positions before pos are scanned; lines count from 1.
             for (int i = 0; i < pos; i++)
             {
@@ -143,9 +143,9 @@ namespace EE
                     lastend = i;
                 }
             }
-            // Ch is the distance from the last line break; for "ab\ncd" at pos 4 this gives "Ln 2;
-            // Ch 1". On the first line it counts from index 0, so it is one less than on later
-            // lines.
+            // Ch is the distance from the last line break, counted from 1; for "ab\ncd" at pos 3
+            // this gives "Ln 2; Ch 1". The first line counts as if a break stood at index -1, so
+            // pos 0 gives "Ln 1; Ch 1".
             return "Ln " + (line + 1) + "; Ch " + (pos - lastend);
         }
 
