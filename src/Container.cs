@@ -816,6 +816,7 @@ namespace EE {
       case LineAlignment.DistributedLine:
         output.AppendFormat("{0} = {{", this.Name);
         output.AppendLine();
+        this.EntityPerLineCounter = 0;
 
         foreach (var entity in this.Subnodes) {
           if (Parser.IsEndline(Parser.GetLastChar(output))) {
@@ -826,7 +827,7 @@ namespace EE {
           entity.GetString(output);
 
           // Entities are placed EntitiesPerLine to a line. A comment forces the line to break
-          // early. The counter persists on the container between calls.
+          // early. The counter starts from zero on every call.
           if (!entity.HasAComment() &&
               ++this.EntityPerLineCounter < this.EntitiesPerLine) {
             continue;
@@ -859,7 +860,7 @@ namespace EE {
 
       // Uses HasAComment, which is not shown. ToString tests for an empty Comment instead.
       if (this.HasAComment()) {
-        output.AppendFormat(" {0}", this.Comment);
+        output.AppendFormat(" # {0}", this.Comment);
       }
     }
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 
@@ -20,6 +21,14 @@ namespace EE.Tests
             {
                 System.IO.File.Delete(path);
             }
+        }
+
+        /// <summary>
+        /// ConvertToText with line breaks as "\n" on every platform.
+        /// </summary>
+        internal static string Text(Entity entity)
+        {
+            return entity.ConvertToText().Replace(Environment.NewLine, "\n");
         }
     }
 }
