@@ -63,11 +63,9 @@ namespace EE
                 // Matching is by Equals, not reference, so the first equal entity is removed.
                 if (subnodes[n].Equals(subnode))
                 {
-                    subnodes.Remove(subnodes[n]);
-                    // Parent and depth are cleared on the passed entity, which may differ from the
-                    // one actually removed from the list.
-                    subnode.Parent = null;
-                    subnode.Depth = -1;
+                    // Parent and depth are cleared on the entity taken out of the list, which may
+                    // differ from the passed one.
+                    RemoveAt(n);
                     return true;
                 }
             }
