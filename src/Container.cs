@@ -212,6 +212,7 @@ namespace EE {
           } else if (Parser.IsEndline(this.data[i])) {
             bounds.Set(-2, i - 1);
             AddNewEntry(this.data, bounds.Start, bounds.End, -1, -1);
+            bounds.Reset();
             phase = ParsePhase.NewLine;
           } else if (Parser.IsCommentStart(this.data[i])) {
             newEntity = NewEntity.Entry;  // Decided beforehand.
@@ -254,6 +255,7 @@ namespace EE {
           } else if (Parser.IsEndline(this.data[i])) {
             bounds.Set(-2, i - 1);
             AddNewEntry(this.data, bounds.Start, bounds.End, -1, -1);
+            bounds.Reset();
             phase = ParsePhase.NewLine;
           } else if (Parser.IsCommentStart(this.data[i])) {
             bounds.Set(-2, i - 1, -1, -1, i + 1, -1);

@@ -92,6 +92,17 @@ namespace EE.Tests
         }
 
         [Theory]
+        [InlineData("a = 1\ne\n")]
+        [InlineData("a = 1\ne \n")]
+        public void AFileEndingInABareEntryGetsNoBlankLine(string text)
+        {
+            Container root = Chronicle.Read(text);
+
+            Assert.Equal(2, root.Subnodes.Count);
+            Assert.Equal("a = 1\ne\n", Chronicle.Text(root));
+        }
+
+        [Theory]
         [InlineData("= b\n", "Assignment operator without left-hand side found.", "Ln 1; Ch 1")]
         [InlineData("a\n= b\n", "Assignment operator found in the beginning of the line.", "Ln 2; Ch 1")]
         [InlineData("a\n{\n", "Opening brace found in the beginning of the line.", "Ln 2; Ch 1")]
