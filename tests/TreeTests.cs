@@ -103,7 +103,7 @@ namespace EE.Tests
             Assert.Equal(new[] { "size = 3 # small", "laws = { 2 subnodes }" }, nodes.Select(n => n.Text));
             Assert.Equal("tax = 10", nodes[1].Nodes[0].Text);
             Assert.Equal("smiths", nodes[1].Nodes[1].Nodes[0].Text);
-            Assert.Equal(0, nodes[0].Nodes.Count);
+            Assert.Empty(nodes[0].Nodes);
         }
     }
 }
