@@ -203,9 +203,11 @@ namespace EE
             if (container == null)
                 return false;
             
-            // The match may be this entity itself, since HasAChild searches all subnodes of the
-            // parent.
-            return container.HasAChild(name);
+            // This entity itself is skipped, so only another subnode of the parent matches.
+            foreach (Entity entity in container.Subnodes)
+                if (entity != this && entity.Name == name)
+                    return true;
+            return false;
         }
 
         /// <summary>
@@ -220,7 +222,10 @@ namespace EE
             if (container == null)
                 return false;
             
-            return container.HasAChild(name, value);
+            foreach (Entity entity in container.Subnodes)
+                if (entity != this && entity.Name == name && entity.Value == value)
+                    return true;
+            return false;
         }
 
         /// <summary>

@@ -86,19 +86,27 @@ namespace EE
             int bracketcount = 1;
             inline = true;
             bool issingleline = false;
+            bool isquoted = false;
             for (int i = start; i <= end; i++)
             {
                 // If we encounter an endline first, then we cannot process this as an inline container.
                 if (IsEndline(data[i]))
                 {
-                    // A line break ends a comment and marks the container as not inline.
+                    // A line break ends a comment or a quoted value and marks the container as not
+                    // inline.
                     issingleline = false;
+                    isquoted = false;
                     inline = false;
                     continue;
                 }
 
                 // If this may be an inline container, we need check about comments.
                 if (issingleline)
+                    continue;
+                // Braces and comment signs inside a quoted value are not counted.
+                if (IsQuote(data[i]))
+                    isquoted = !isquoted;
+                if (isquoted)
                     continue;
                 // After a comment sign the rest of the line is skipped, so braces inside comments
                 // are not counted.
@@ -215,12 +223,14 @@ namespace EE
                 if (IsWhiteSpace(data[i]))
                 {
                     // Whitespace only counts outside quotes, and a run of spaces or tabs counts
-                    // once; the scan skips past the run.
+                    // once; the scan skips to the run's last character, so a line break after it
+                    // is still counted.
                     if (first)
                     {
                         entityCount++;
                         for (; IsWhiteSpace(data[i]); i++)
                         { }
+                        i--;
                     }
                 }
                 if (IsOpeningBrace(data[i]))

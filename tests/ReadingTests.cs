@@ -91,6 +91,17 @@ namespace EE.Tests
             Assert.Equal(1, m.Subnodes[0].Depth);
         }
 
+        [Fact]
+        public void QuotedValuesInAContainerMayHoldBracesAndCommentSigns()
+        {
+            Container root = Chronicle.Read("q = {\n\tt = \"a } b\"\n\tu = \"#{\" }\nr = 1\n");
+
+            Container q = root.Subnodes.GetContainerByName("q");
+            Assert.Equal("t = \"a } b\"", q.Subnodes[0].ToString());
+            Assert.Equal("u = \"#{\"", q.Subnodes[1].ToString());
+            Assert.True(root.Subnodes[1].IsAttribute("r", "1"));
+        }
+
         [Theory]
         [InlineData("a = 1\ne\n")]
         [InlineData("a = 1\ne \n")]

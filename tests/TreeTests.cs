@@ -86,8 +86,8 @@ namespace EE.Tests
             Assert.True(smiths.HasAParent("laws", 2));
             Assert.True(smiths.HasAParent("Root", 3));
             Assert.False(smiths.HasAParent("Root", 5));
-            Assert.True(tax.HasASibling() && tax.HasASibling("guilds") && tax.HasASibling("tax", "10"));
-            Assert.False(smiths.HasASibling());
+            Assert.True(tax.HasASibling() && tax.HasASibling("guilds"));
+            Assert.False(smiths.HasASibling() || tax.HasASibling("tax", "10"));
 
             Assert.True(size.IsAttribute("size", "3") && laws.IsContainer("laws") && smiths.IsEntry("smiths"));
             Assert.False(size.IsAttribute("size", "4") || size.IsContainer("size") || laws.IsEntry("laws"));
