@@ -100,7 +100,7 @@ namespace EE {
       NewEntity newEntity = NewEntity.None;
 
       int i;
-      bool isQuoted;
+      bool isInline;
       int lineEnd;
       LineAlignment entityLines;
       int entityEPL;
@@ -296,10 +296,10 @@ namespace EE {
                        i + 1,
                        Parser.FindMatchingDelimiter(this.File, this.data,
                                                     i + 1, this.end,
-                                                    out isQuoted) - 1);
-            // isQuoted comes from FindMatchingDelimiter. A true value marks the child as
+                                                    out isInline) - 1);
+            // isInline comes from FindMatchingDelimiter. A true value marks the child as
             // single-line, and the layout is not measured further.
-            newEntity = isQuoted ? NewEntity.SingleLineContainer
+            newEntity = isInline ? NewEntity.SingleLineContainer
                                  : NewEntity.MultiLineContainer;
 
             // Even if the container was not empty, it might have spanned
@@ -327,8 +327,8 @@ namespace EE {
               bounds.Set(-2, -2, lineEnd + 1,
                          Parser.FindMatchingDelimiter(this.File, this.data,
                                                       lineEnd + 1, this.end,
-                                                      out isQuoted) - 1);
-              newEntity = isQuoted ? NewEntity.SingleLineContainer
+                                                      out isInline) - 1);
+              newEntity = isInline ? NewEntity.SingleLineContainer
                                    : NewEntity.MultiLineContainer;
 
               // Even if the container was not empty, it might have spanned
