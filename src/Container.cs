@@ -104,14 +104,6 @@ namespace EE {
       int lineEnd;
       LineAlignment entityLines;
       int entityEPL;
-      LineAlignment entityLines2;
-      int entityEPL2;
-      LineAlignment entityLines3;
-      int entityEPL3;
-      LineAlignment entityLines4;
-      int entityEPL4;
-      LineAlignment entityLines5;
-      int entityEPL5;
 
       // The bounds are inclusive of both this.start and this.end. File.Position follows the scan
       // so that errors report where parsing stopped.
@@ -417,11 +409,11 @@ namespace EE {
             case NewEntity.MultiLineContainer:
               bounds.Set(-2, -2, -2, -2, -1, -1);
               Parser.DecideLineAlignment(this.data, bounds.RHSStart,
-                                         bounds.RHSEnd, out entityLines2,
-                                         out entityEPL2);
+                                         bounds.RHSEnd, out entityLines,
+                                         out entityEPL);
               AddNewContainer(this.data, bounds.LHSStart, bounds.LHSEnd,
                               bounds.RHSStart, bounds.RHSEnd, -1, -1,
-                              entityLines2, entityEPL2);
+                              entityLines, entityEPL);
               break;
             default:
               throw new ParseException(this.File.ToString(), "Unexpected " +
@@ -521,11 +513,11 @@ namespace EE {
             case NewEntity.MultiLineContainer:
               bounds.Set(-2, -2, -2, -2, -2, i - 1);
               Parser.DecideLineAlignment(this.data, bounds.RHSStart,
-                                         bounds.RHSEnd, out entityLines3,
-                                         out entityEPL3);
+                                         bounds.RHSEnd, out entityLines,
+                                         out entityEPL);
               AddNewContainer(this.data, bounds.LHSStart, bounds.LHSEnd,
                               bounds.RHSStart, bounds.RHSEnd, bounds.CMTStart,
-                              bounds.CMTEnd, entityLines3, entityEPL3);
+                              bounds.CMTEnd, entityLines, entityEPL);
               break;
             default:
               throw new ParseException(this.File.ToString(), "Unexpected " +
@@ -602,10 +594,10 @@ namespace EE {
         case NewEntity.MultiLineContainer:
           bounds.Set(-2, -2, -2, -2, -1, -1);
           Parser.DecideLineAlignment(this.data, bounds.RHSStart, bounds.RHSEnd,
-                                     out entityLines4, out entityEPL4);
+                                     out entityLines, out entityEPL);
           AddNewContainer(this.data, bounds.LHSStart, bounds.LHSEnd,
                           bounds.RHSStart, bounds.RHSEnd, -1, -1,
-                          entityLines4, entityEPL4);
+                          entityLines, entityEPL);
           return;
         default:
           throw new ParseException(this.File.ToString(), "Unexpected result " +
@@ -634,10 +626,10 @@ namespace EE {
         case NewEntity.MultiLineContainer:
           bounds.Set(-2, -2, -2, -2, -2, this.end);
           Parser.DecideLineAlignment(this.data, bounds.RHSStart, bounds.RHSEnd,
-                                     out entityLines5, out entityEPL5);
+                                     out entityLines, out entityEPL);
           AddNewContainer(this.data, bounds.LHSStart, bounds.LHSEnd,
                           bounds.RHSStart, bounds.RHSEnd, bounds.CMTStart,
-                          bounds.CMTEnd, entityLines5, entityEPL5);
+                          bounds.CMTEnd, entityLines, entityEPL);
           return;
         default:
           throw new ParseException(this.File.ToString(), "Unexpected result " +
