@@ -85,7 +85,7 @@ namespace EE
             // The count starts at 1, so start must point past the opening brace being matched.
             int bracketcount = 1;
             inline = true;
-            bool issingleline = false;
+            bool iscomment = false;
             bool isquoted = false;
             for (int i = start; i <= end; i++)
             {
@@ -94,14 +94,14 @@ namespace EE
                 {
                     // A line break ends a comment or a quoted value and marks the container as not
                     // inline.
-                    issingleline = false;
+                    iscomment = false;
                     isquoted = false;
                     inline = false;
                     continue;
                 }
 
                 // If this may be an inline container, we need check about comments.
-                if (issingleline)
+                if (iscomment)
                     continue;
                 // Braces and comment signs inside a quoted value are not counted.
                 if (IsQuote(data[i]))
@@ -112,7 +112,7 @@ namespace EE
                 // are not counted.
                 if (IsCommentStart(data[i]))
                 {
-                    issingleline = true;
+                    iscomment = true;
                     continue;
                 }
 
@@ -210,7 +210,7 @@ namespace EE
         {
             int lineCount = 0;
             int entityCount = 0;
-            bool first = true;
+            bool outsideQuotes = true;
             bool isContainer = false;
             bool containsAssignment = false;
             // Counting covers start up to but not including end.
@@ -225,7 +225,7 @@ namespace EE
                     // Whitespace only counts outside quotes, and a run of spaces or tabs counts
                     // once; the scan skips to the run's last character, so a line break after it
                     // is still counted.
-                    if (first)
+                    if (outsideQuotes)
                     {
                         entityCount++;
                         for (; IsWhiteSpace(data[i]); i++)
@@ -235,19 +235,19 @@ namespace EE
                 }
                 if (IsOpeningBrace(data[i]))
                 {
-                    if (first)
+                    if (outsideQuotes)
                         isContainer = true;
                 }
                 if (IsAssignmentOperator(data[i]))
                 {
-                    if (first)
+                    if (outsideQuotes)
                         containsAssignment = true;
                 }
                 if (IsQuote(data[i]))
                 {
                     // Each quote toggles the inside-quotes state, so braces, equals signs and
                     // spaces inside a quoted value are ignored.
-                    first = !first;
+                    outsideQuotes = !outsideQuotes;
                 }
             }
             // If there are no endlines, it is surely single-line formatted.
