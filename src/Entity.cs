@@ -244,7 +244,7 @@ namespace EE
         /// <returns>True if it does, false otherwise.</returns>
         public bool IsContainer(string name)
         {
-            return (this as Container) != null && (this as Container).Name == name;
+            return (this as Container) != null && Name == name;
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace EE
         /// <returns>True if it does, false otherwise.</returns>
         public bool IsAttribute(string name)
         {
-            return (this as Attribute) != null && (this as Attribute).Name == name;
+            return (this as Attribute) != null && Name == name;
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace EE
         /// <returns>True if it does, false otherwise.</returns>
         public bool IsAttribute(string name, string value)
         {
-            return (this as Attribute) != null && (this as Attribute).Name == name && (this as Attribute).Value == value;
+            return (this as Attribute) != null && Name == name && Value == value;
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace EE
         /// <returns>True if it does, false otherwise.</returns>
         public bool IsEntry(string text)
         {
-            return (this as Entry) != null && (this as Entry).Value == text;
+            return (this as Entry) != null && Value == text;
         }
 
         /// <summary>

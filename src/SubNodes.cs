@@ -125,7 +125,7 @@ namespace EE
             for (int i = 0; i < subnodes.Count; i++)
             {
                 // Both names are trimmed before comparing, and the first match wins.
-                if (subnodes[i] is Attribute && (subnodes[i] as Attribute).Name.Trim() == name.Trim())
+                if (subnodes[i] is Attribute && subnodes[i].Name.Trim() == name.Trim())
                     return subnodes[i] as Attribute;
             }
             return null;
@@ -140,7 +140,7 @@ namespace EE
         {
             for (int i = 0; i < subnodes.Count; i++)
             {
-                if (subnodes[i] is Container && (subnodes[i] as Container).Name.Trim() == name.Trim())
+                if (subnodes[i] is Container && subnodes[i].Name.Trim() == name.Trim())
                     return subnodes[i] as Container;
             }
             return null;
@@ -200,29 +200,29 @@ namespace EE
             string strx = "";
             if (x is Attribute)
             {
-                strx = (x as Attribute).Name + (x as Attribute).Value;
+                strx = x.Name + x.Value;
             }
             if (x is Container)
             {
-                strx = (x as Container).Name;
+                strx = x.Name;
             }
             if (x is Entry)
             {
-                strx = (x as Entry).Value;
+                strx = x.Value;
             }
 
             string stry = "";
             if (y is Attribute)
             {
-                stry = (y as Attribute).Name + (y as Attribute).Value;
+                stry = y.Name + y.Value;
             }
             if (y is Container)
             {
-                stry = (y as Container).Name;
+                stry = y.Name;
             }
             if (y is Entry)
             {
-                stry = (y as Entry).Value;
+                stry = y.Value;
             }
 
             // Shorter keys come first; "b9" sorts before "a10" since length 2 is less than 3.
