@@ -208,7 +208,7 @@ namespace EE {
             phase = ParsePhase.NewLine;
           } else if (Parser.IsCommentStart(this.data[i])) {
             newEntity = NewEntity.Entry;  // Decided beforehand.
-            // The six-value Set appears to fill left-hand start, left-hand end, right-hand start,
+            // The six-value Set fills left-hand start, left-hand end, right-hand start,
             // right-hand end, comment start and comment end. -2 keeps a field and -1 clears it.
             // The comment begins after the comment marker.
             bounds.Set(-2, i - 1, -1, -1, i + 1, -1);
@@ -852,7 +852,7 @@ namespace EE {
         break;
       }
 
-      // Uses HasAComment, which is not shown. ToString tests for an empty Comment instead.
+      // For a container, HasAComment tests for a Comment other than "", as ToString does.
       if (this.HasAComment()) {
         output.AppendFormat(" # {0}", this.Comment);
       }
