@@ -117,9 +117,9 @@ namespace EE
         {
             if (other is Entry)
             {
-                Entry attr = other as Entry;
+                Entry entry = other as Entry;
                 // Only the value is compared; the comment and quoting are ignored.
-                return Value == attr.Value;
+                return Value == entry.Value;
             }
             return false;
         }
