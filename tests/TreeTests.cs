@@ -87,7 +87,7 @@ namespace EE.Tests
             Assert.True(smiths.HasAParent("Root", 3));
             Assert.False(smiths.HasAParent("Root", 5));
             Assert.True(tax.HasASibling() && tax.HasASibling("guilds"));
-            Assert.False(smiths.HasASibling() || tax.HasASibling("tax", "10"));
+            Assert.False(smiths.HasASibling() || tax.HasASibling("tax") || tax.HasASibling("tax", "10"));
 
             Assert.True(size.IsAttribute("size", "3") && laws.IsContainer("laws") && smiths.IsEntry("smiths"));
             Assert.False(size.IsAttribute("size", "4") || size.IsContainer("size") || laws.IsEntry("laws"));

@@ -37,6 +37,14 @@ namespace EE.Tests
         }
 
         [Fact]
+        public void TrailingBlanksDoNotJoinTheLinesOfADistributedContainer()
+        {
+            Container root = Chronicle.Read("t = {\n\ta b  \n\tc d\n}\n");
+
+            Assert.Equal("t = {\n\ta b\n\tc d\n}\n", Chronicle.Text(root));
+        }
+
+        [Fact]
         public void SingleLineContainerBreaksTheLineAfterAComment()
         {
             Container root = new Container(null, new char[0]);
